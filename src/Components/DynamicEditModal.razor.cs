@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
-using Volo.Abp.AspNetCore.Components.Web.Theming.Theming;
 using Volo.Abp.BlazoriseUI.Components;
 using Volo.Abp.LowCode.Blazor.LowCode;
 using Volo.Abp.LowCode.UI;

@@ -5,7 +5,6 @@ using Volo.Abp.BlazoriseUI.Components;
 using Volo.Abp.AspNetCore.Components;
 using Volo.Abp;
 using Volo.Abp.LowCode.UI;
-using Volo.Abp.Users;
 using Microsoft.AspNetCore.Components;
 using Blazorise.DataGrid;
 using Microsoft.Extensions.Localization;

@@ -131,11 +131,12 @@ public class DynamicPageDataGrid : LowCodeComponentBase
             .Select(x => new DisplayColumnInfo
             {
                 Title = x.Title,
+                PropertyName = x.PropertyName,
                 DataField = x.IsForeignKey
                     ? x.PropertyName + "__Display"
                     : x.PropertyName,
                 IsForeignKey = x.IsForeignKey,
-                ValueConverter = x.Type == EntityPropertyType.EnumType && !x.EnumLocalizationName.IsNullOrWhiteSpace()
+                ValueConverter = x.Type == EntityPropertyType.Enum && !x.EnumLocalizationName.IsNullOrWhiteSpace()
                     ? item => GetLocalizedEnumValue(x.EnumLocalizationName, ExpandoObjectExtensions.GetValue<string>(item.As<ExpandoObject>(), x.PropertyName))
                     : null
             })
@@ -418,11 +419,11 @@ public class DynamicPageDataGrid : LowCodeComponentBase
             builder.AddAttribute(53, "DisplayTemplate", (RenderFragment<CellDisplayContext<ExpandoObject>>)(context => cellBuilder =>
             {
                 var item = context.Item;
-                // The foreign-key lookups use the column Title as the key field name, not the
-                // "__Display" data field.
-                if (column.IsForeignKey && HasForeignKeyData(item, column.Title))
+                // The foreign-key lookups use the column's property name as the key field name,
+                // not the "__Display" data field.
+                if (column.IsForeignKey && HasForeignKeyData(item, column.PropertyName))
                 {
-                    var tooltip = GetQuickLookTooltip(item, column.Title);
+                    var tooltip = GetQuickLookTooltip(item, column.PropertyName);
                     // Without tooltip content the cell still renders as a clickable link, just
                     // without the hover summary.
                     if (!string.IsNullOrEmpty(tooltip))
@@ -435,7 +436,7 @@ public class DynamicPageDataGrid : LowCodeComponentBase
                         {
                             linkBuilder.OpenElement(59, "a");
                             linkBuilder.AddAttribute(60, "href", "javascript:void(0)");
-                            linkBuilder.AddAttribute(61, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => ViewForeignKeyAsync(item, column.Title)));
+                            linkBuilder.AddAttribute(61, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => ViewForeignKeyAsync(item, column.PropertyName)));
                             linkBuilder.AddAttribute(62, "style", ForeignKeyLinkStyle);
                             linkBuilder.AddContent(63, GetColumnValue(item, column.DataField, column.ValueConverter));
                             linkBuilder.CloseElement();
@@ -446,7 +447,7 @@ public class DynamicPageDataGrid : LowCodeComponentBase
 
                     cellBuilder.OpenElement(64, "a");
                     cellBuilder.AddAttribute(65, "href", "javascript:void(0)");
-                    cellBuilder.AddAttribute(66, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => ViewForeignKeyAsync(item, column.Title)));
+                    cellBuilder.AddAttribute(66, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => ViewForeignKeyAsync(item, column.PropertyName)));
                     cellBuilder.AddAttribute(67, "style", ForeignKeyLinkStyle);
                     cellBuilder.AddContent(68, GetColumnValue(item, column.DataField, column.ValueConverter));
                     cellBuilder.CloseElement();
@@ -538,6 +539,8 @@ public class DynamicPageDataGrid : LowCodeComponentBase
     protected class DisplayColumnInfo
     {
         public string Title { get; set; } = string.Empty;
+
+        public string PropertyName { get; set; } = string.Empty;
 
         public string DataField { get; set; } = string.Empty;
 
