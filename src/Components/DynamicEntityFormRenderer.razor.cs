@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Blazorise;
 using Blazorise.Components;
-using Blazorise.Utilities;
 using Microsoft.AspNetCore.Components;
 using Volo.Abp.AspNetCore.Components.Web;
 using Volo.Abp.LowCode.Blazor.Helpers;
