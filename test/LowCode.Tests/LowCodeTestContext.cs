@@ -43,7 +43,12 @@ public abstract class LowCodeTestContext : BunitContext
 
     protected IRenderedComponent<TComponent> RenderEntity<TComponent>(string entityName) where TComponent : class, IComponent
     {
-        var cut = Render<TComponent>(p => p.AddUnmatched("EntityName", entityName));
+        var cut = Render<TComponent>(builder =>
+        {
+            builder.OpenComponent<TComponent>(0);
+            builder.AddComponentParameter(1, "EntityName", entityName);
+            builder.CloseComponent();
+        });
         cut.WaitForAssertion(() => Assert.NotEmpty(Rows(cut)));
         return cut;
     }
