@@ -116,12 +116,12 @@ public class PageJobTests : LowCodeTestContext
         await AppService.CreateAsync("Order", new DynamicEntityCreateInput { Properties = { ["Code"] = "ORD-005", ["Status"] = "7" } });
         var cut = RenderEntity<DynamicPage>("Order");
 
-        Assert.Equal(new[] { "Delivered", "Shipped", "Draft", "Shipped", "7" }, Column(cut, 6));
-        Assert.Equal(new[] { "-", "Draft", "Shipped", "Delivered" },
+        Assert.Equal(new[] { "Delivered", "On its way", "In draft", "On its way", "7" }, Column(cut, 6));
+        Assert.Equal(new[] { "-", "In draft", "On its way", "Delivered" },
             cut.FindAll("#AdvancedFilterSection .mb-3").Single(x => x.TextContent.StartsWith("Status")).QuerySelectorAll("option").Select(x => x.TextContent.Trim()));
 
         cut.FindAll("button").First(x => x.TextContent.Trim() == "New").Click();
-        cut.WaitForAssertion(() => Assert.Equal(new[] { "Draft", "Shipped", "Delivered" },
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "In draft", "On its way", "Delivered" },
             Dialog(cut).QuerySelectorAll(".mb-3").Single(x => x.TextContent.StartsWith("Status")).QuerySelectorAll("option").Select(x => x.TextContent.Trim())));
     }
 
