@@ -24,7 +24,7 @@ public class DynamicEntityAppService : IDynamicEntityAppService
     public Task<PagedResultDto<DynamicEntityDto>> GetListAsync(string entityName, DynamicEntityListRequestDto input)
     {
         var (totalCount, items) = _store.GetList(entityName, input);
-        return Task.FromResult(new PagedResultDto<DynamicEntityDto>(totalCount, items.Select(ToDto).ToList()));
+        return Task.FromResult(new PagedResultDto<DynamicEntityDto>(totalCount, items));
     }
 
     public Task<DynamicEntityDto> CreateAsync(string entityName, DynamicEntityCreateInput input) =>
@@ -61,16 +61,5 @@ public class DynamicEntityAppService : IDynamicEntityAppService
         Task.FromResult(new DownloadTokenResultDto { Token = _store.CreateDownloadToken(entityName) });
 
     private DynamicEntityDto ToDto(string entityName, Dictionary<string, object?> record) =>
-        ToDto(_store.ToDto(_store.GetEntity(entityName), record));
-
-    private static DynamicEntityDto ToDto(Dictionary<string, object?> values)
-    {
-        var dto = new DynamicEntityDto();
-        foreach (var value in values)
-        {
-            dto[value.Key] = value.Value;
-        }
-
-        return dto;
-    }
+        _store.ToDto(_store.GetEntity(entityName), record);
 }

@@ -99,9 +99,14 @@ public class DynamicEntityStore
     /// A record as it is handed out: every defined property, Id, CreationTime, and for each foreign key XId the
     /// target's display value under XId__Display and the target's values under X.
     /// </summary>
-    public Dictionary<string, object?> ToDto(EntityDefinition entity, Dictionary<string, object?> record)
+    public DynamicEntityDto ToDto(EntityDefinition entity, Dictionary<string, object?> record)
     {
-        var dto = new Dictionary<string, object?>(record);
+        var dto = new DynamicEntityDto();
+        foreach (var value in record)
+        {
+            dto[value.Key] = value.Value;
+        }
+
         foreach (var property in entity.Properties.Where(x => x.ForeignKey != null))
         {
             var targetEntity = GetEntity(property.ForeignKey!.EntityName);
@@ -122,7 +127,7 @@ public class DynamicEntityStore
     /// Filters ($Min/$Max names as inclusive bounds), search text over the text properties, then the sortings
     /// in order; the total is counted before SkipCount and MaxResultCount apply.
     /// </summary>
-    public (long TotalCount, List<Dictionary<string, object?>> Items) GetList(
+    public (long TotalCount, List<DynamicEntityDto> Items) GetList(
         string entityName,
         DynamicEntityListRequestDto input,
         bool paged = true)
@@ -134,7 +139,7 @@ public class DynamicEntityStore
             records = _records[entity.Name].ToList();
         }
 
-        IEnumerable<Dictionary<string, object?>> query = records.Select(x => ToDto(entity, x)).ToList();
+        IEnumerable<DynamicEntityDto> query = records.Select(x => ToDto(entity, x)).ToList();
         foreach (var filter in input.Filters.Where(x => !string.IsNullOrEmpty(x.Value)))
         {
             var name = filter.Name.RemovePostFix("$Min", "$Max");
@@ -152,10 +157,10 @@ public class DynamicEntityStore
             query = query.Where(x => textProperties.Any(name => Contains(x[name], input.SearchText)));
         }
 
-        IOrderedEnumerable<Dictionary<string, object?>>? ordered = null;
+        IOrderedEnumerable<DynamicEntityDto>? ordered = null;
         foreach (var sorting in input.Sortings)
         {
-            Func<Dictionary<string, object?>, object?> key = x => x.GetValueOrDefault(sorting.Name);
+            Func<DynamicEntityDto, object?> key = x => x.GetValueOrDefault(sorting.Name);
             var comparer = Comparer<object?>.Create(Compare);
             ordered = ordered == null
                 ? sorting.IsDescending ? query.OrderByDescending(key, comparer) : query.OrderBy(key, comparer)
