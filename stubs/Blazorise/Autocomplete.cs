@@ -17,6 +17,7 @@ public class Autocomplete<TItem, TValue> : ComponentBase, IDisposable
     private string? _search;
     private bool _open;
     private CancellationTokenSource? _cts;
+    private TValue? _readFor;
 
     [Parameter] public IEnumerable<TItem>? Data { get; set; }
     [Parameter] public Func<TItem, string>? TextField { get; set; }
@@ -34,6 +35,19 @@ public class Autocomplete<TItem, TValue> : ComponentBase, IDisposable
     private string SelectedText =>
         Data?.Where(i => EqualityComparer<TValue>.Default.Equals(ValueField!(i), SelectedValue)).Select(i => TextField!(i)).FirstOrDefault()
         ?? SelectedValue?.ToString() ?? "";
+
+    // With MinSearchLength 0, a selected value that Data doesn't hold is read once with an empty search, so its text shows.
+    protected override Task OnParametersSetAsync()
+    {
+        if (MinSearchLength != 0 || SelectedValue is null || EqualityComparer<TValue>.Default.Equals(SelectedValue, _readFor) ||
+            Data?.Any(i => EqualityComparer<TValue>.Default.Equals(ValueField!(i), SelectedValue)) == true)
+        {
+            return Task.CompletedTask;
+        }
+
+        _readFor = SelectedValue;
+        return SearchAsync("");
+    }
 
     private Task OnFocusAsync()
     {

@@ -40,18 +40,19 @@ public class DialogJobTests : LowCodeTestContext
     }
 
     [Fact]
-    public async Task Edit_Loads_The_Record_And_Stores_The_Change()
+    public async Task Edit_Loads_The_Record_With_The_Foreign_Key_Text_And_Stores_The_Change()
     {
-        var cut = RenderEntity<DynamicPage>("Customer");
+        var cut = RenderEntity<DynamicPage>("Order");
         RowAction(cut, 0, "Edit");
 
-        cut.WaitForAssertion(() => Assert.Equal("London", Input(Dialog(cut), "City").GetAttribute("value")));
-        Assert.Equal("Ada Lovelace", Input(Dialog(cut), "Name").GetAttribute("value"));
-        Change(Input(Dialog(cut), "City"), "Paris");
+        cut.WaitForAssertion(() => Assert.Equal("Ada Lovelace", Input(Dialog(cut), "Customer").GetAttribute("value")));
+        Assert.Equal("ORD-001", Input(Dialog(cut), "Code").GetAttribute("value"));
+        Change(Input(Dialog(cut), "Code"), "ORD-011");
         Dialog(cut).QuerySelector("button[type=submit]")!.Click();
 
-        cut.WaitForAssertion(() => Assert.Equal("Paris", Column(cut, 3)[0]));
-        Assert.Equal("Paris", (await AppService.GetAsync("Customer", AdaId))["City"]);
+        cut.WaitForAssertion(() => Assert.Contains("ORD-011", Column(cut, 1)));
+        var stored = await AppService.GetAsync("Order", FirstOrderId);
+        Assert.Equal(("ORD-011", AdaId), (stored["Code"], stored["CustomerId"]));
         Assert.Equal("Saved successfully", Notifications.Last());
     }
 
