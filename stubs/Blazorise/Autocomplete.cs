@@ -31,16 +31,17 @@ public class Autocomplete<TItem, TValue> : ComponentBase, IDisposable
     // Typed text stays in the box when the user leaves it; otherwise the box goes back to the selected item's text.
     [Parameter] public bool FreeTyping { get; set; }
 
+    // The items of Data that hold the selected value.
+    private IEnumerable<TItem> SelectedItems =>
+        Data?.Where(i => EqualityComparer<TValue>.Default.Equals(ValueField!(i), SelectedValue)) ?? [];
+
     // The selected item's text, found in Data by value; else the raw value.
-    private string SelectedText =>
-        Data?.Where(i => EqualityComparer<TValue>.Default.Equals(ValueField!(i), SelectedValue)).Select(i => TextField!(i)).FirstOrDefault()
-        ?? SelectedValue?.ToString() ?? "";
+    private string SelectedText => SelectedItems.Select(i => TextField!(i)).FirstOrDefault() ?? SelectedValue?.ToString() ?? "";
 
     // With MinSearchLength 0, a selected value that Data doesn't hold is read once with an empty search, so its text shows.
     protected override Task OnParametersSetAsync()
     {
-        if (MinSearchLength != 0 || SelectedValue is null || EqualityComparer<TValue>.Default.Equals(SelectedValue, _readFor) ||
-            Data?.Any(i => EqualityComparer<TValue>.Default.Equals(ValueField!(i), SelectedValue)) == true)
+        if (MinSearchLength != 0 || SelectedValue is null || EqualityComparer<TValue>.Default.Equals(SelectedValue, _readFor) || SelectedItems.Any())
         {
             return Task.CompletedTask;
         }
