@@ -137,7 +137,7 @@ public class DynamicEditModal : LowCodeComponentBase
     {
         // Saving is blocked only when the renderer and its validations exist and fail. If either
         // reference is missing, the form is submitted without client-side validation.
-        if (DynamicEntityFormRendererRef?.ValidationsRef != null && !await DynamicEntityFormRendererRef.ValidationsRef.ValidateAll().ConfigureAwait(false))
+        if (DynamicEntityFormRendererRef?.ValidationsRef != null && !await DynamicEntityFormRendererRef.ValidationsRef.ValidateAll())
         {
             return;
         }
@@ -163,12 +163,12 @@ public class DynamicEditModal : LowCodeComponentBase
 
             // _entityName is assigned only in ShowAsync, so saving before the dialog has been
             // shown would pass null.
-            await DynamicEntityAppService.UpdateAsync(_entityName!, input).ConfigureAwait(false);
+            await DynamicEntityAppService.UpdateAsync(_entityName!, input);
             // The steps run in order: hide the dialog, notify, then let the parent refresh. If
             // UpdateAsync throws, the dialog stays open with the user's edits.
-            await ModalRef!.Hide().ConfigureAwait(false);
-            await Notify.Success(UiLocalizer["SavedSuccessfully"]!).ConfigureAwait(false);
-            await OnEntityUpdated.InvokeAsync().ConfigureAwait(false);
+            await ModalRef!.Hide();
+            await Notify.Success(UiLocalizer["SavedSuccessfully"]!);
+            await OnEntityUpdated.InvokeAsync();
         }
         catch (Exception ex)
         {

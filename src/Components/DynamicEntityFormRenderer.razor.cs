@@ -76,11 +76,11 @@ public partial class DynamicEntityFormRenderer : LowCodeComponentBase
 
         foreach (var validation in field.Validations)
         {
-            // Cache key is the rule's ToString(), not the field, so fields whose rules print the
-            // same share one attribute instance built from the first field's type; a null result
-            // is cached too and the rule is skipped afterwards.
+            // Cache key is the field's type and the rule's ToString(), so fields of one type whose
+            // rules print the same share one attribute instance; a null result is cached too and
+            // the rule is skipped afterwards.
             var cachedValidationAttribute = _validationAttributeCache.GetOrAdd(
-                validation.ToString(),
+                field.Type + validation.ToString(),
                 _ =>
                     DynamicEntityValidationConfig.CreateValidationAttributeByName(
                         field.Type.GetValueOrDefault(),

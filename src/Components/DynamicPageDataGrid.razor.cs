@@ -225,11 +225,11 @@ public class DynamicPageDataGrid : LowCodeComponentBase
                 };
             }
 
-            await DynamicEntityAppService.DeleteAsync(EntityName, id, foreignAccessContext).ConfigureAwait(false);
+            await DynamicEntityAppService.DeleteAsync(EntityName, id, foreignAccessContext);
             // Success is shown and the parent is notified only after the delete completes; any
             // failure skips both and goes to the shared error handler.
-            await Notify.Success(StringLocalizer["DeletedSuccessfully"]).ConfigureAwait(false);
-            await OnEntityDeleted.InvokeAsync().ConfigureAwait(false);
+            await Notify.Success(StringLocalizer["DeletedSuccessfully"]);
+            await OnEntityDeleted.InvokeAsync();
         }
         catch (Exception ex)
         {

@@ -153,17 +153,18 @@ namespace Volo.Abp.LowCode.Blazor.Components
             var fkFields = Fields
                 .Where(f => f.ForeignKey != null && !f.IsHidden)
                 .ToList();
+            var recordData = RecordData;
 
             foreach (var field in fkFields)
             {
                 // A display value already supplied in the record under "<field>__Display" wins, so
                 // no lookup is needed for that field.
-                if (RecordData.TryGetValue(field.Name + "__Display", out var existing) && existing != null)
+                if (recordData.TryGetValue(field.Name + "__Display", out var existing) && existing != null)
                 {
                     continue;
                 }
 
-                if (!RecordData.TryGetValue(field.Name, out var fkValue) || fkValue == null)
+                if (!recordData.TryGetValue(field.Name, out var fkValue) || fkValue == null)
                 {
                     continue;
                 }
@@ -182,8 +183,9 @@ namespace Volo.Abp.LowCode.Blazor.Components
                         .ConfigureAwait(false);
 
                     // A record without the display property leaves the field uncached, so the raw
-                    // value keeps showing.
-                    if (result != null && result.TryGetValue(field.ForeignKey.DisplayPropertyName, out var displayValue))
+                    // value keeps showing. A result that comes after the user has moved to another
+                    // record is dropped.
+                    if (result != null && RecordData == recordData && result.TryGetValue(field.ForeignKey.DisplayPropertyName, out var displayValue))
                     {
                         _foreignKeyDisplayValues[field.Name] = displayValue?.ToString() ?? "";
                     }

@@ -1,4 +1,6 @@
 using Bunit;
+using LowCodeServer;
+using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.LowCode;
 using Volo.Abp.LowCode.Blazor.Components;
 using Xunit;
@@ -42,6 +44,7 @@ public class DialogJobTests : LowCodeTestContext
     [Fact]
     public async Task Edit_Loads_The_Record_With_The_Foreign_Key_Text_And_Stores_The_Change()
     {
+        Services.AddTransient<IDynamicEntityAppService, PooledAppService>();
         var cut = RenderEntity<DynamicPage>("Order");
         RowAction(cut, 0, "Edit");
 
@@ -54,6 +57,7 @@ public class DialogJobTests : LowCodeTestContext
         var stored = await AppService.GetAsync("Order", FirstOrderId);
         Assert.Equal(("ORD-011", AdaId), (stored["Code"], stored["CustomerId"]));
         Assert.Equal("Saved successfully", Notifications.Last());
+        Assert.Empty(Errors);
     }
 
     [Fact]
@@ -79,12 +83,14 @@ public class DialogJobTests : LowCodeTestContext
     [Fact]
     public void Delete_Removes_The_Record_And_Its_Row()
     {
+        Services.AddTransient<IDynamicEntityAppService, PooledAppService>();
         var cut = RenderEntity<DynamicPage>("Customer");
         RowAction(cut, 1, "Delete");
 
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Ada Lovelace", "Grace Hopper" }, Column(cut, 1)));
         Assert.Equal(2, Count("Customer"));
         Assert.Equal("Deleted successfully", Notifications.Last());
+        Assert.Empty(Errors);
     }
 
     [Fact]
@@ -129,5 +135,17 @@ public class DialogJobTests : LowCodeTestContext
 
         cut.WaitForAssertion(() => Assert.Equal($"There is no Customer with the id {AdaId}.", Errors.Last()));
         Assert.Equal("Paris", Input(Dialog(cut), "City").GetAttribute("value"));
+    }
+
+    /// <summary>
+    /// The server stand-in with its saves and deletes answered on a pool thread, as a remote server's answers come.
+    /// </summary>
+    private class PooledAppService(DynamicEntityStore store) : DynamicEntityAppService(store), IDynamicEntityAppService
+    {
+        public new Task<DynamicEntityDto> UpdateAsync(string entityName, DynamicEntityUpdateInput input) =>
+            Task.Run(() => base.UpdateAsync(entityName, input));
+
+        public new Task DeleteAsync(string entityName, Guid id, ForeignAccessContextDto? foreignAccessContext = null) =>
+            Task.Run(() => base.DeleteAsync(entityName, id, foreignAccessContext));
     }
 }
