@@ -36,23 +36,24 @@ public class ForeignKeyLookup : LowCodeComponentBase
         SelectedValue = value;
         await SelectedValueChanged.InvokeAsync(value).ConfigureAwait(false);
     }
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder) {
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
         // Sequence numbers here are fixed per call site; the loop reuses 5 to 8 for every item, so
         // keep them constant when editing.
-        __builder.OpenComponent<Blazorise.Select<string>>(0);
-        __builder.AddComponentParameter(1, "Value", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(SelectedValue));
-        __builder.AddComponentParameter(2, "ValueChanged", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<string>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>((object)this, new System.Func<string, System.Threading.Tasks.Task>(OnValueChanged))));
-        __builder.AddComponentParameter(3, "Disabled", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Disabled));
-        __builder.AddAttribute(4, "ChildContent", (System.MulticastDelegate)new Microsoft.AspNetCore.Components.RenderFragment(BuildItems));
-        __builder.CloseComponent();
+        builder.OpenComponent<Blazorise.Select<string>>(0);
+        builder.AddComponentParameter(1, "Value", SelectedValue);
+        builder.AddComponentParameter(2, "ValueChanged", EventCallback.Factory.Create<string>(this, OnValueChanged));
+        builder.AddComponentParameter(3, "Disabled", Disabled);
+        builder.AddAttribute(4, "ChildContent", (RenderFragment)BuildItems);
+        builder.CloseComponent();
     }
-    private void BuildItems(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder c)
+    private void BuildItems(RenderTreeBuilder builder)
     {
         // An empty Items list renders a select with no options.
         foreach (var item in Items)
         {
-            SelectItemRendering.SelectItemBuilder.AddSelectItem(c, 5, 6, item.Value, 7, (__builder3) => {
-                __builder3.AddContent(8, item.Name);
+            SelectItemRendering.SelectItemBuilder.AddSelectItem(builder, 5, 6, item.Value, 7, (itemBuilder) => {
+                itemBuilder.AddContent(8, item.Name);
             }
             );
         }
