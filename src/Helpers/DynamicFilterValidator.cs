@@ -22,7 +22,7 @@ public static class DynamicFilterValidator
             EntityPropertyType.DateTime => TryParseDateTime(filter.Value),
 
             EntityPropertyType.Boolean => !string.IsNullOrWhiteSpace(filter.Value)
-                && filter.Value != "-1"
+                && filter.Value != DynamicFilterConstants.NullValue
                 && bool.TryParse(filter.Value, out _),
 
             EntityPropertyType.Guid => !string.IsNullOrWhiteSpace(filter.Value)

@@ -12,14 +12,14 @@ public static class DynamicUiHelper
     /// </summary>
     public static string GetFilterLabel(string filterName)
     {
-        if (filterName.EndsWith("$Min"))
+        if (filterName.EndsWith(DynamicFilterConstants.MinSuffix))
         {
-            return filterName.Replace("$Min", "") + " (min)";
+            return filterName.Replace(DynamicFilterConstants.MinSuffix, "") + " (min)";
         }
 
-        if (filterName.EndsWith("$Max"))
+        if (filterName.EndsWith(DynamicFilterConstants.MaxSuffix))
         {
-            return filterName.Replace("$Max", "") + " (max)";
+            return filterName.Replace(DynamicFilterConstants.MaxSuffix, "") + " (max)";
         }
 
         return filterName;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Options;
 using Volo.Abp.DependencyInjection;
+using Volo.Abp.LowCode.Blazor.Helpers;
 using Volo.Abp.LowCode.UI;
 
 namespace Volo.Abp.LowCode.Blazor.LowCode;
@@ -159,8 +160,7 @@ public class DynamicPageManager : ITransientDependency
 
         foreach (var child in childs)
         {
-            var children = MapToDynamicBlazorPageModel(child);
-            childPages.Add(children);
+            childPages.Add(MapToDynamicBlazorPageModel(child));
         }
 
         return childPages;
@@ -185,7 +185,7 @@ public class DynamicPageManager : ITransientDependency
                 // Create Min filter
                 dynamicPageGridFilters.Add(new DynamicPageGridFilter
                 {
-                    Name = filter.Name + "$Min",
+                    Name = filter.Name + DynamicFilterConstants.MinSuffix,
                     DisplayName = (filter.DisplayName ?? filter.Name) + " (Min)",
                     Type = entityType
                 });
@@ -193,7 +193,7 @@ public class DynamicPageManager : ITransientDependency
                 // Create Max filter
                 dynamicPageGridFilters.Add(new DynamicPageGridFilter
                 {
-                    Name = filter.Name + "$Max",
+                    Name = filter.Name + DynamicFilterConstants.MaxSuffix,
                     DisplayName = (filter.DisplayName ?? filter.Name) + " (Max)",
                     Type = entityType
                 });
