@@ -58,17 +58,17 @@ public class DynamicEditModal : LowCodeComponentBase
 
             // The foreign-access context is passed only when this dialog was opened through a
             // relation from another entity. Otherwise it stays null.
-            ForeignAccessContextDto? fallbackCtx = null;
+            ForeignAccessContextDto? foreignAccessContext = null;
             if (ForeignAccessContext != null)
             {
-                fallbackCtx = new ForeignAccessContextDto
+                foreignAccessContext = new ForeignAccessContextDto
                 {
                     SourceEntityName = ForeignAccessContext.SourceEntityName,
                     SourcePropertyName = ForeignAccessContext.SourcePropertyName
                 };
             }
 
-            var entity = await DynamicEntityAppService.GetAsync(entityName, entityId, fallbackCtx).ConfigureAwait(false);
+            var entity = await DynamicEntityAppService.GetAsync(entityName, entityId, foreignAccessContext).ConfigureAwait(false);
             // Every value is stored as a string, or null, because the form renderer binds to
             // strings. Properties with null values keep their key.
             EntityModel = entity.ToDictionary(x => x.Key, x => x.Value?.ToString());
@@ -186,10 +186,10 @@ public class DynamicEditModal : LowCodeComponentBase
                 return;
             }
 
-            ForeignAccessContextDto? fallbackCtx = null;
+            ForeignAccessContextDto? foreignAccessContext = null;
             if (ForeignAccessContext != null)
             {
-                fallbackCtx = new ForeignAccessContextDto
+                foreignAccessContext = new ForeignAccessContextDto
                 {
                     SourceEntityName = ForeignAccessContext.SourceEntityName,
                     SourcePropertyName = ForeignAccessContext.SourcePropertyName
@@ -199,7 +199,7 @@ public class DynamicEditModal : LowCodeComponentBase
             // Lookups are capped at 10 items per search. The current value's display text is
             // stored in the model under the property name plus "__Display", and it is used below
             // to keep the selection visible when the filter excludes it.
-            var items = await DynamicEntityAppService.GetForeignKeyLookupItemsAsync(_entityName!, search.PropertyName, search.Filter, 10, fallbackCtx).ConfigureAwait(false);
+            var items = await DynamicEntityAppService.GetForeignKeyLookupItemsAsync(_entityName!, search.PropertyName, search.Filter, 10, foreignAccessContext).ConfigureAwait(false);
 
             // Add current selection if not in list
             if (EntityModel.TryGetValue(search.PropertyName, out var selectedValue) && selectedValue != null &&
