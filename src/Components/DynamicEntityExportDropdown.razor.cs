@@ -122,7 +122,7 @@ public class DynamicEntityExportDropdown : LowCodeComponentBase
             dropdownBuilder.AddAttribute(5, "ChildContent", (RenderFragment)(toggleBuilder =>
             {
                 toggleBuilder.OpenComponent<Icon>(6);
-                toggleBuilder.AddAttribute(7, "Name", (object)IconName.Download);
+                toggleBuilder.AddAttribute(7, "Name", IconName.Download);
                 toggleBuilder.CloseComponent();
                 toggleBuilder.AddContent(8, " ");
                 toggleBuilder.AddContent(9, (string)L["Export"]);

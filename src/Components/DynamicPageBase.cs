@@ -199,8 +199,7 @@ public abstract class DynamicPageBase : LowCodeComponentBase, IDisposable
 
     protected virtual async Task OpenForeignKeyViewModalAsync((ExpandoObject record, string propertyName) args)
     {
-        var record = args.record;
-        IDictionary<string, object?> propDictionary = record;
+        IDictionary<string, object?> propDictionary = args.record;
         // The view shows the related record under the property name without its "Id" suffix, so
         // "CustomerId" reads the value stored under "Customer".
         var propertyName = args.propertyName.RemovePostFix("Id");

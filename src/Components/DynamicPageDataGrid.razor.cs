@@ -479,7 +479,7 @@ public class DynamicPageDataGrid : LowCodeComponentBase
             {
                 dropdownBuilder.OpenComponent<DropdownToggle>(20);
                 dropdownBuilder.AddComponentParameter(21, "Color", Color.Primary);
-                dropdownBuilder.AddComponentParameter(22, "Size", (Size?)Size.Small);
+                dropdownBuilder.AddComponentParameter(22, "Size", Size.Small);
                 dropdownBuilder.AddAttribute(23, "ChildContent", (RenderFragment)(toggleBuilder => toggleBuilder.AddContent(24, L["Actions"].Value)));
                 dropdownBuilder.CloseComponent();
 

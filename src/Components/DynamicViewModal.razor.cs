@@ -516,7 +516,7 @@ namespace Volo.Abp.LowCode.Blazor.Components
             {
                 builder.OpenComponent<Button>(12);
                 builder.AddComponentParameter(13, "Color", Color.Light);
-                builder.AddComponentParameter(14, "Size", (Size?)Size.Small);
+                builder.AddComponentParameter(14, "Size", Size.Small);
                 builder.AddComponentParameter(15, "Clicked", EventCallback.Factory.Create<MouseEventArgs>(this, NavigateBackAsync));
                 builder.AddComponentParameter(16, "title", L["Back"]);
                 builder.AddAttribute(17, "ChildContent", (RenderFragment)(icon =>
